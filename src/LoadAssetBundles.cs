@@ -80,6 +80,7 @@ public class LoadAssetBundles : MonoBehaviour
 		
 		if( totalAssetBundlesToDownload > 0 )
 		{
+			webPath = string.Empty;
 			StartCoroutine( GetWebPath() );
 			float timer = 0f;
 			
@@ -155,8 +156,8 @@ public class LoadAssetBundles : MonoBehaviour
 	{
 		yield return new WaitForSeconds( LoadAssetBundles.networkIdleTimeout );
 		
-		//timeout
-		StopCoroutine( "RetrieveBundle" );
+		//timeout: stops the download too
+		StopAllCoroutines();
 		ShowErrorMessage();
 	}
 	

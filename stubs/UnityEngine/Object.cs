@@ -153,6 +153,11 @@ namespace UnityEngine
             foreach (Coroutine c in Host.coroutines)
                 if (c.owner == this && c.methodName == methodName) c.done = true;
         }
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in Host.coroutines)
+                if (c.owner == this) c.done = true;
+        }
         public static void print(object message) { Debug.Log(message); }
     }
 

@@ -53,6 +53,11 @@ public class LanBroadcastService : MonoBehaviour
 		onJoinServer = null;
 	}
 
+	void OnDestroy()
+	{
+		StopBroadCasting();
+	}
+
 	void Update()
 	{
 		if( announcer != null )

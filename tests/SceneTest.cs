@@ -11,6 +11,7 @@ public abstract class SceneTest
 
     protected SceneTest()
     {
+        foreach (GameObject go in Host.SceneObjects) UnityEngine.Object.Destroy(go);
         Network.Disconnect();
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         Environment("http_proxy", null);

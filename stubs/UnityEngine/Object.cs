@@ -30,7 +30,11 @@ namespace UnityEngine
             if (go)
             {
                 foreach (Transform child in go.transform.children.ToArray()) Destroy(child.gameObject);
-                foreach (Component c in go.components) c.destroyed = true;
+                foreach (Component c in go.components.ToArray())
+                {
+                    if (c is MonoBehaviour && c) Host.Call(c, "OnDestroy");
+                    c.destroyed = true;
+                }
                 Host.objects.Remove(go);
             }
             if (!ReferenceEquals(obj, null)) obj.destroyed = true;

@@ -65,6 +65,8 @@ public class DownloadTests : SceneTest, IDisposable
             Assert.Equal(File.ReadAllBytes(Path.Combine(Www, "bundles", bundle + ".assetbundle")), File.ReadAllBytes(Saved(bundle)));
         string theme = File.ReadAllLines(Path.Combine(Www, "bundles", "Music.assetbundle"))[0];
         RunUntil(() => heard.Contains("music " + theme));
+        string aboutWifi = File.ReadAllText(Path.Combine(Www, "joining_info_android.txt"));
+        RunUntil(() => EPP.GetString("PP_TextAboutWifi", "") == aboutWifi);
     }
 
     [Fact]

@@ -15,21 +15,15 @@ public class SaveTests
     [Fact]
     public void CampaignSlotRoundTrip()
     {
+        SaveManager.ResetPrefsForNewGame(false, false, false);
         EPP.SetInt("PP_Arcade", 1);
         EPP.SetInt("PP_Difficulty", 1);
         EPP.SetInt("PP_Lives", 4);
-        EPP.SetInt("PP_TotalScore", 1234);
-        EPP.SetInt("PP_WeaponA", 3);
-        EPP.SetInt("PP_CurrentWeapon", 3);
         EPP.SetInt("PP_Character", 2);
-        EPP.SetInt("PP_TotalMoneyEarned", 900);
-        EPP.SetInt("PPW_Weapon3", 1);
-        SaveManager.ResetPrefsForNewGame(false, false, false);
         EPP.SetInt("PP_RankLevel2", 1);
         EPP.SetInt("PP_RankLevel3", 2);
         EPP.SetInt("PP_TotalMoneyEarned", 900);
         EPP.SetInt("PPW_Weapon3", 1);
-        EPP.SetInt("PP_Lives", 4);
         SaveManager.SaveOnSlot(2, false, false, false);
 
         SaveManager.ResetPrefsForNewGame(false, true, false);
@@ -48,6 +42,16 @@ public class SaveTests
         Assert.Equal(900, EPP.GetInt("PP_TotalMoneyEarned", 0));
         Assert.Equal(1, EPP.GetInt("PPW_Weapon3", 0));
         Assert.Equal(0, EPP.GetInt("PP_COOP", -1));
+    }
+
+    [Fact]
+    public void OnlyDottedAddressesOfFourBytesAreValid()
+    {
+        Assert.True(Utils.IsValidIP("127.0.0.1"));
+        Assert.False(Utils.IsValidIP("127.0.0"));
+        Assert.False(Utils.IsValidIP("127.0.0.256"));
+        Assert.False(Utils.IsValidIP("127.0..1"));
+        Assert.False(Utils.IsValidIP("127.0.0.+1"));
     }
 
     [Fact]

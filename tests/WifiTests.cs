@@ -29,11 +29,11 @@ public class WifiTests : SceneTest, IDisposable
     {
         public Process process;
         public List<string> lines = new List<string>();
-        public string name;
+        public string name, data;
 
         public Peer()
         {
-            string data = Directory.CreateTempSubdirectory().FullName;
+            data = Directory.CreateTempSubdirectory().FullName;
             name = Path.GetFileName(data);
             ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll") + " MainMenu " + data);
             start.RedirectStandardInput = start.RedirectStandardOutput = start.RedirectStandardError = true;
@@ -106,6 +106,26 @@ public class WifiTests : SceneTest, IDisposable
         client.Send("characterSanta");
         RunUntil(() => heard.Contains("load level GamePlay") && client.Saw("load level GamePlay"));
         Assert.Equal(6, EPP.GetInt("PP_Character_P2", -1));
+    }
+
+    [Fact]
+    public void TheHostsSurvivalPrefsReachTheClient()
+    {
+        HostDemoGame();
+        Peer client = StartPeer();
+        OpenLobby(client);
+        Join(client);
+        EPP.SetFloat("PPS_Health", 1234.5f);
+        EPP.SetInt("PPS_WeaponA_P2", 3);
+        EPP.SetInt("PPS_Arcade", 1);
+        EPP.SetInt("PPS_CurrentWave", 4);
+        EPP.SetInt("PPWS_Weapon7", 1);
+        Utils.SendPrefsFromServerToClient(Host.SceneObjects.First(go => go.name == "MainMenu").networkView, Utils.PrefsMode.Survival);
+        string prefs = Path.Combine(client.data, "playerprefs.json");
+        RunUntil(() => File.ReadAllText(prefs).Contains("\"PPWS_Weapon24\""));
+        string saved = File.ReadAllText(prefs);
+        foreach (string pref in new[] { "\"PPS_Health\":\"f:1234.5\"", "\"PPS_WeaponA\":\"i:3\"", "\"PPS_CurrentWave\":\"i:4\"", "\"PPWS_Weapon7\":\"i:1\"", "\"PPS_Character_P2\":\"i:0\"" })
+            Assert.Contains(pref, saved);
     }
 
     [Fact]

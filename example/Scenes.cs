@@ -49,7 +49,7 @@ public static class Scenes
         "saveGameOverwriteGroupSlot#: saveGameOverwriteYesSlot# saveGameOverwriteNoSlot#",
         "serverFullGroup: fullScreenMessageCollider Text_Server_Full",
         "AboutWifi: textMeshAboutWifi",
-        "hostsListButtonColliders#: TextHeader TextStats Slot_Short_Thumb",
+        "hostsListButtonColliders#: TextHeader# TextStats# Slot_Short_Thumb#",
     };
 
     static readonly string[] MainMenuShownAtStart = { "MainMenu", "MainMenuParent", "MainMenuGroup", "MainMenuButtonsGroup", "mainMenuCamera", "MusicPlayer", "lanBroadcastService", "particleSparks" };
@@ -76,14 +76,12 @@ public static class Scenes
             string[] parts = line.Split(new[] { ':', ' ' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < (line.Contains('#') ? 5 : 1); i++)
             {
-                string index = parts[0].Contains('#') ? i.ToString() : "";
                 GameObject parent;
-                if (!made.TryGetValue(parts[0].Replace("#", index), out parent)) continue;
+                if (!made.TryGetValue(parts[0].Replace("#", i.ToString()), out parent)) continue;
                 foreach (string child in parts.Skip(1))
                 {
                     GameObject go;
-                    string key = child.Replace("#", i.ToString());
-                    if (made.TryGetValue(key, out go) || made.TryGetValue(child + index, out go)) go.transform.parent = parent.transform;
+                    if (made.TryGetValue(child.Replace("#", i.ToString()), out go)) go.transform.parent = parent.transform;
                 }
             }
         }

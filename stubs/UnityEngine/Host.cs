@@ -113,6 +113,12 @@ namespace UnityEngine
             return scripts;
         }
 
+        // A message to every script of the scene, as the engine sends network events.
+        internal static void SendToScene(string message, params object[] args)
+        {
+            foreach (MonoBehaviour script in Scripts()) Call(script, message, args);
+        }
+
         // Calls a script's method by name, as the engine calls its messages; nothing if it has none.
         internal static object Call(object target, string methodName, params object[] args)
         {

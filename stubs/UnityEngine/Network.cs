@@ -80,7 +80,7 @@ namespace UnityEngine
             peerType = NetworkPeerType.Server;
             int current = ++session;
             TcpListener serverSocket = listener;
-            received.Enqueue(() => SendToScene("OnServerInitialized"));
+            received.Enqueue(() => Host.SendToScene("OnServerInitialized"));
             new Thread(() =>
             {
                 try
@@ -94,7 +94,7 @@ namespace UnityEngine
                         {
                             if (current != session) return;
                             links.Add(link);
-                            SendToScene("OnPlayerConnected", link.player);
+                            Host.SendToScene("OnPlayerConnected", link.player);
                         });
                         StartReading(link, current);
                     }
@@ -124,7 +124,7 @@ namespace UnityEngine
                     if (current != session || peerType != NetworkPeerType.Connecting) { link.client.Close(); return; }
                     links.Add(link);
                     peerType = NetworkPeerType.Client;
-                    SendToScene("OnConnectedToServer");
+                    Host.SendToScene("OnConnectedToServer");
                 });
                 StartReading(link, current);
             }) { IsBackground = true }.Start();
@@ -135,7 +135,7 @@ namespace UnityEngine
             bool connected = isServer || isClient;
             if (listener != null) listener.Stop();
             foreach (Link link in links) link.client.Close();
-            if (connected) SendToScene("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
+            if (connected) Host.SendToScene("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
             Reset();
         }
 
@@ -186,12 +186,12 @@ namespace UnityEngine
             if (isServer)
             {
                 // The player is still listed in connections while the scene hears of it.
-                SendToScene("OnPlayerDisconnected", link.player);
+                Host.SendToScene("OnPlayerDisconnected", link.player);
                 links.Remove(link);
             }
             else
             {
-                SendToScene("OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
+                Host.SendToScene("OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
                 link.client.Close();
                 Reset();
             }
@@ -233,11 +233,6 @@ namespace UnityEngine
             if (!view) return;
             foreach (Component c in view.gameObject.components.ToArray())
                 if (c is MonoBehaviour) Host.Call(c, name, args);
-        }
-
-        static void SendToScene(string message, params object[] args)
-        {
-            foreach (MonoBehaviour script in Host.Scripts()) Host.Call(script, message, args);
         }
     }
 }

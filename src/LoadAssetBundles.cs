@@ -92,7 +92,7 @@ public class LoadAssetBundles : MonoBehaviour
 			}
 
 			
-			if( webPath.Equals("notfound") )
+			if( webPath.Equals("notfound") || webPath.Equals(string.Empty) )
 			{
 				ShowErrorMessage();
 			}else

@@ -1840,7 +1840,7 @@ public class MainMenu : MonoBehaviour
     }
     private IEnumerator LoadLevel(LevelToLoad levelToLoad)
     {
-        if ((levelToLoad == LevelToLoad.GamePlaySurvival) && Network.isServer && (serverCreatedGameMode == GameMode.DemoArcade))
+        if ((levelToLoad == LevelToLoad.GamePlayCampaign) && Network.isServer && (serverCreatedGameMode == GameMode.DemoArcade))
         {
             Utils.ServerStartedDemoLevel = true;
         }

@@ -18,7 +18,7 @@ public class PersonalRNG
 	{
 		get
 		{
-			Xi = ( a*Xi+c )%m;
+			Xi = (int)( ( (long)a*Xi+c )%m );
 			
 			randomUsages +=1;
 			if( randomUsages > 200000000 )
@@ -80,15 +80,7 @@ public class PersonalRNG
 		{	
 			int rand = Mathf.Abs( LinearCongruentialInt );
 			
-			float rdecim = (float)rand;
-			
-			for( int k = rand; k>0; k/=10 )
-			{
-				rdecim/=(10);
-			}
-			
-			if( rand%2==0 && (rdecim*10) < 0.2f ) //because half of the numbers goes to a problem
-			  rdecim/=(10);
+			float rdecim = (float)rand/m;
 			
 			return rdecim;
 		

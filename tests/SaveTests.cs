@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -126,15 +127,20 @@ public class SaveTests
     public void PersonalRNGRepeatsItsSequenceAndStaysInRange()
     {
         PersonalRNG first = new PersonalRNG(4711), second = new PersonalRNG(4711);
+        int lowest = 10;
         for (int i = 0; i < 1000; i++)
         {
-            int a = first.Range(3, 9);
-            Assert.Equal(a, second.Range(3, 9));
-            Assert.InRange(a, 3, 8);
+            int a = first.Range(0, 10);
+            Assert.Equal(a, second.Range(0, 10));
+            Assert.InRange(a, 0, 9);
+            lowest = Math.Min(lowest, a);
             float f = first.Range(-2f, 2f);
             Assert.Equal(f, second.Range(-2f, 2f));
             Assert.InRange(f, -2f, 2f);
         }
+        Assert.Equal(0, lowest);
+        // The default seed's first step, without overflowing int.
+        Assert.Equal((43690L * 2323435 + 1) % 131071 / 131071f, new PersonalRNG().value);
     }
 
     [Fact]

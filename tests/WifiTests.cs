@@ -106,6 +106,7 @@ public class WifiTests : SceneTest, IDisposable
         client.Send("characterSanta");
         RunUntil(() => heard.Contains("load level GamePlay") && client.Saw("load level GamePlay"));
         Assert.Equal(6, EPP.GetInt("PP_Character_P2", -1));
+        Assert.True(Utils.ServerStartedDemoLevel);
     }
 
     [Fact]

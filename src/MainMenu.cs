@@ -321,7 +321,7 @@ public class MainMenu : MonoBehaviour
             }
             else
             {
-                textTransactionInfo.text = "No wifi available";
+                textTransactionInfo.text = Text.NO_WIFI;
             }
         }
         menuState = MenuState.WaitingForTransactionToComplete;
@@ -354,7 +354,7 @@ public class MainMenu : MonoBehaviour
     {
         if (Network.isClient && InputGUI.hitCollider != characterSelectBackButton && !serverRequestedDisconnection) // if hitting the back button or server has disconnected because of max client reached leave this text
         {
-            textServerFullOrDisconnectedFromServer.text = "Server Has Disconnected";
+            textServerFullOrDisconnectedFromServer.text = Text.SERVER_HAS_DISCONNECTED;
             // UpdateTouch treats this flag as a touch, so the character-select back path runs at
             // once. Because the field is static, StartMenu also sees it after a scene load.
             mustDisconnectFromServer = true;
@@ -857,7 +857,7 @@ public class MainMenu : MonoBehaviour
         if (mustDisconnectFromServer) // player lost connection due to server disconnect
         {
             mustDisconnectFromServer = false;
-            textServerFullOrDisconnectedFromServer.text = "disconnected from server";
+            textServerFullOrDisconnectedFromServer.text = Text.DISCONNECTED_FROM_SERVER;
             serverFullGroup.SetActiveRecursively(true);
             menuState = MenuState.ServerFull;
             Utils.otherNetworkDeviceName = string.Empty;
@@ -997,7 +997,7 @@ public class MainMenu : MonoBehaviour
     public void ClientEnteredLevelSelectMenuRPC()
     {
         CharacterSelectMenuGroup.SetActiveRecursively(false);
-        ShowPurchaseRequiredMessage("The client can't play\nthe demo level.\nIt's exclusive to\nGuerrilla Bob Lite");
+        ShowPurchaseRequiredMessage(Text.CLIENT_SHOULD_BE_USING_DEMO_VERSION);
         Utils.DisconnectFromServer();
     }
     [RPC]
@@ -1065,7 +1065,7 @@ public class MainMenu : MonoBehaviour
                 {
                     if (Network.isServer)
                     {
-                        SelectPlayerOneTwoText.text = "Waiting for client to connect";
+                        SelectPlayerOneTwoText.text = Text.WAITING_FOR_CLIENT_TO_CONNECT;
                         HideCharacterNames(playerOneCharacter);
                         ShowServerIPInfo();
                     }
@@ -1127,7 +1127,7 @@ public class MainMenu : MonoBehaviour
                 {
                     if (Network.isServer)
                     {
-                        SelectPlayerOneTwoText.text = "Waiting for client to connect";
+                        SelectPlayerOneTwoText.text = Text.WAITING_FOR_CLIENT_TO_CONNECT;
                         HideCharacterNames(playerOneCharacter);
                         ShowServerIPInfo();
                     }
@@ -1231,7 +1231,7 @@ public class MainMenu : MonoBehaviour
             bool bLoopedAll = false;
             if (hostInfoMessagesReceived.Count == 0)
             {
-                textSearchingForServers.text = "Searching for servers...";
+                textSearchingForServers.text = Text.SEARCHING_FOR_HOSTS;
                 hostsListButtonColliders[0].transform.parent.gameObject.SetActiveRecursively(false);
                 if (!displayingNetworkMessage)
                     textSearchingForServers.gameObject.active = true;
@@ -1496,7 +1496,7 @@ public class MainMenu : MonoBehaviour
                             }
                             else
                             {
-                                ShowPurchaseRequiredMessage("To play CO-OP Survival\nyou need to purchase\nthe survival mode first");
+                                ShowPurchaseRequiredMessage(Text.PURCHASE_SURVIVAL_MODE_TO_UNLOCK);
                             }
                         }
                         else
@@ -1512,7 +1512,7 @@ public class MainMenu : MonoBehaviour
                             }
                             else
                             {
-                                ShowPurchaseRequiredMessage("To play the CO-OP Campaign\nyou need to purchase\nthe full story mode first");
+                                ShowPurchaseRequiredMessage(Text.PURCHASE_STORY_MODE_TO_UNLOCK);
                             }
                         }
                         else
@@ -1524,11 +1524,11 @@ public class MainMenu : MonoBehaviour
                         {
                             if (14 > hostInfoMessagesReceived[i].gameVersion)
                             {
-                                yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, "Server should update game", false));
+                                yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, Text.SERVER_SHOULD_UPDATE_GAME_VERSION, false));
                             }
                             else
                             {
-                                yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, "You need to update the game", false));
+                                yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, Text.CLIENT_SHOULD_UPDATE_GAME_VERSION, false));
                             }
                         }
                     }
@@ -1630,7 +1630,7 @@ public class MainMenu : MonoBehaviour
         // Set before disconnecting so that OnDisconnectedFromServer keeps this server-full text
         // instead of writing its own.
         serverRequestedDisconnection = true;
-        textServerFullOrDisconnectedFromServer.text = "Server full,\nMaximum 2 players allowed";
+        textServerFullOrDisconnectedFromServer.text = Text.SERVER_FULL;
         if (Utils.IsNetworkGame)
         {
             Utils.DisconnectFromServer();
@@ -1812,7 +1812,7 @@ public class MainMenu : MonoBehaviour
         if (www.error != null)
         {
             print(www.error);
-            textMeshAboutWifi.text = EPP.GetString("PP_TextAboutWifi", "You can join a game using\nan iPad, or a Mac, or even\na PC. \n\nThe server should be created\non an iPad/iPhone/iPod touch\nand be on the same Local Area\nNetwork.");
+            textMeshAboutWifi.text = EPP.GetString("PP_TextAboutWifi", Text.ABOUT_WIFI);
         }
         else
         {
@@ -2075,7 +2075,7 @@ public class MainMenu : MonoBehaviour
         CharacterTextBob.text = "Guerrilla\nBob";
 
         playerOneCharacter = -1; // unselect the character for arcade and mercenary chats
-        SelectPlayerOneTwoText.text = "Select Player One Character";
+        SelectPlayerOneTwoText.text = Text.SELECT_PLAYER_ONE;
 
         if (johnGoreLocked)
         {
@@ -2094,7 +2094,7 @@ public class MainMenu : MonoBehaviour
         if (multiPlayerMode == MultiPlayerMode.SplitScreen)
         {
             SelectPlayerOneTwoText.gameObject.active = true;
-            SelectPlayerOneTwoText.text = "Select Player One Character";
+            SelectPlayerOneTwoText.text = Text.SELECT_PLAYER_ONE;
             StartCoroutine(GrowSelectPlayerText());
         }
         else
@@ -2103,7 +2103,7 @@ public class MainMenu : MonoBehaviour
             SelectPlayerOneTwoText.gameObject.active = true;
             if (Network.isServer)
             {
-                SelectPlayerOneTwoText.text = "Waiting for client to connect";
+                SelectPlayerOneTwoText.text = Text.WAITING_FOR_CLIENT_TO_CONNECT;
                 ShowServerIPInfo();
             }
             else
@@ -2339,7 +2339,7 @@ public class MainMenu : MonoBehaviour
         }
         else
         {
-            yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, "No wifi available", false));
+            yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, Text.NO_WIFI, false));
         }
     }
     private IEnumerator BA_MultiPlayer_Online()
@@ -2428,7 +2428,7 @@ public class MainMenu : MonoBehaviour
         }
         else
         {
-            yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, "No wifi available", false));
+            yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, Text.NO_WIFI, false));
         }
     }
     private IEnumerator BA_MainMenu_Options()
@@ -2451,13 +2451,13 @@ public class MainMenu : MonoBehaviour
             else
             {
                 Utils.SocialNetworkInitialize();
-                yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, "Openfeint is loading...please wait", false));
+                yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, Text.OPENFEINT_CONNECTION_IN_PROGRESS, false));
             }
         }
         else
         {
             Utils.SocialNetworkInitialize();
-            yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, "Openfeint is loading...please wait", false));
+            yield return StartCoroutine(DisplayNetworkRelatedMessageFor(2.0f, Text.OPENFEINT_CONNECTION_IN_PROGRESS, false));
         }
     }
     private IEnumerator BA_MainMenu_Leaderboards()
@@ -2517,9 +2517,9 @@ public class MainMenu : MonoBehaviour
             if (playerOneCharacter == -1) // choose player one
             {
                 Utils.PlaySoundClip(audio, soundClick);
-                splitScreenPlayerNames.text = "P1";
+                splitScreenPlayerNames.text = Text.P1;
                 playerOneCharacter = characterSelected;
-                SelectPlayerOneTwoText.text = "Select Player Two Character";
+                SelectPlayerOneTwoText.text = Text.SELECT_PLAYER_TWO;
                 yield return StartCoroutine(GrowSelectPlayerText());
             }
             else if (playerOneCharacter == characterSelected)
@@ -2530,7 +2530,7 @@ public class MainMenu : MonoBehaviour
             {
                 Utils.PlaySoundClip(audio, soundClick);
                 playerTwoCharacter = characterSelected;
-                splitScreenPlayerNames.text = "P2";
+                splitScreenPlayerNames.text = Text.P2;
                 SelectPlayerOneTwoText.gameObject.active = false;
                 yield return new WaitForSeconds(0.5f);
                 yield return StartCoroutine(CharacterSelectionCompleted());

@@ -513,7 +513,7 @@ public class MainMenu : MonoBehaviour
         manualConnectionServerIP = EPP.GetString("PP_LastUsedIP", Network.player.ipAddress);
 
         Network.SetSendingEnabled(0, true);
-        Network.maxConnections = 2; // 1 server + 1 client = 2 connections
+        Network.maxConnections = MAX_PLAYERS_PER_GAME; // 1 server + 1 client = 2 connections
         // Must run before StartMenu or the lobby writes to textServerFullOrDisconnectedFromServer
         // or the host slot texts.
         CacheReferencesWifiLocal();
@@ -961,9 +961,9 @@ public class MainMenu : MonoBehaviour
     #region load game unlock songs from asset bundle
     private void LoadMusicFromAssetBundle()
     {
-        if (BundleLoader.BundleAlreadyDownloaded(1)) // check if we downloaded the asset bundle already
+        if (BundleLoader.BundleAlreadyDownloaded((int)BundleLoader.Bundle.Music)) // check if we downloaded the asset bundle already
         {
-            StartCoroutine("LoadLocalMusicBundle", "file://" + Application.persistentDataPath + "/" + BundleLoader.assetBundleNames[1] + ".assetbundle");
+            StartCoroutine("LoadLocalMusicBundle", "file://" + Application.persistentDataPath + "/" + BundleLoader.assetBundleNames[(int)BundleLoader.Bundle.Music] + ".assetbundle");
         }
     }
     IEnumerator LoadLocalMusicBundle(string fPath)
@@ -1335,12 +1335,12 @@ public class MainMenu : MonoBehaviour
         int levelUnlocked = 0;
         timeSurvivalLevelInProgress = EPP.GetFloat("PPS_TimeLevel", 0.0f);
         int currentWave = EPP.GetInt("PPS_CurrentWave", 1);
-        // The result is the highest level from 1 to 7 whose PP_RankLevel value is not 5, or 0 if
-        // all seven are 5. Example: ranks 2, 3, 1, 5, 5, 5, 5 give 3.
-        for (int i = 1; i <= 7; i++)
+        // The result is the highest level from 1 to 7 whose PP_RankLevel value is not Locked (5),
+        // or 0 if all seven are locked. Example: ranks 2, 3, 1, 5, 5, 5, 5 give 3.
+        for (int i = (int)MissionManager.Mission.MissionSheild; i <= (int)MissionManager.Mission.MissionBossCity; i++)
         {
             levelUnlocked = EPP.GetInt("PP_RankLevel" + i, 0);
-            if (levelUnlocked != 5)
+            if (levelUnlocked != (int)MissionManager.RankObtained.Locked)
             {
                 maxLevelUnlocked = i;
             }
@@ -2775,7 +2775,7 @@ public class MainMenu : MonoBehaviour
                 // this should be done at the beginning of survival
                 EPP.SetInt("PPWS_Weapon1", 1);
                 // Resets wave weapons 2 to 24 (23 entries) to not owned, leaving only weapon 1.
-                for (int i = 2; i < 25; i++)
+                for (int i = 2; i < (int)ItemDatabase.weaponID.NoWeapon; i++)
                 {
                     EPP.SetInt("PPWS_Weapon" + i, 0);
                 }

@@ -53,7 +53,7 @@ class SaveManager
 			
 			current_rank_level = EPP.GetInt( "PP_RankLevel" + i.ToString(), 0 );
 			
-			if( current_rank_level != 5 )
+			if( current_rank_level != (int)MissionManager.RankObtained.Locked )
 			{
 				last_level = i;
 			}

@@ -650,11 +650,11 @@ public class MainMenu : MonoBehaviour
     {
         DifficultyEasyGradientMesh.enabled = false;
     }
-    private void FocusHardDifficulty(Collider easyCollider)
+    private void FocusHardDifficulty(Collider hardCollider)
     {
         DifficultyHardGradientMesh.enabled = true;
     }
-    private void UnfocusHardDifficulty(Collider easyCollider)
+    private void UnfocusHardDifficulty(Collider hardCollider)
     {
         DifficultyHardGradientMesh.enabled = false;
     }
@@ -1348,8 +1348,7 @@ public class MainMenu : MonoBehaviour
 
         int difficulty = EPP.GetInt("PP_Difficulty", 0);
 
-        string deviceName = Network.player.ipAddress;
-        deviceName = Utils.DeviceName;
+        string deviceName = Utils.DeviceName;
         // when we get broadcast info, and it was server DemoArcade we need to convert to arcade (number 1)
 
         if (serverCreatedGameMode == GameMode.DemoArcade)
@@ -1967,7 +1966,7 @@ public class MainMenu : MonoBehaviour
 
     private IEnumerator ResumeGame()
     {
-        UnityEngine.Object.Destroy(particleSparks.gameObject);
+        Destroy(particleSparks.gameObject);
 
         if (multiPlayerMode == MultiPlayerMode.LocalWifi)
         {

@@ -45,7 +45,7 @@ public class PersonalRNG
 		get
 		{
 			
-			Vector3 r = new Vector3( (float)LinearCongruentialInt, (float)LinearCongruentialInt, (float)LinearCongruentialInt);
+			Vector3 r = new Vector3( LinearCongruentialInt, LinearCongruentialInt, LinearCongruentialInt);
 			r.Normalize();
 			return (r*value);
 		}
@@ -55,7 +55,7 @@ public class PersonalRNG
 	{
 		get
 		{
-			Vector3 r = new Vector3( (float)LinearCongruentialInt, (float)LinearCongruentialInt, (float)LinearCongruentialInt);
+			Vector3 r = new Vector3( LinearCongruentialInt, LinearCongruentialInt, LinearCongruentialInt);
 			r.Normalize();
 			return r;
 		}
@@ -80,9 +80,7 @@ public class PersonalRNG
 		{	
 			int rand = Mathf.Abs( LinearCongruentialInt );
 			
-			float rdecim = (float)rand/m;
-			
-			return rdecim;
+			return (float)rand/m;
 		
 		}
 	}
